@@ -167,6 +167,7 @@ namespace RocketSmoke
 						nonrocket = fuel == Fuel.None && Breathes(module);
 						if (amount <= 0f && !nonrocket) continue;
 						engines.Add(new Engine { Module = module, Part = p, Fuel = fuel, Jet = nonrocket });
+						if (Engines.MeasureAhead) Measure(engines[engines.Count - 1]);
 					}
 				}
 			}
