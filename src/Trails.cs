@@ -228,21 +228,21 @@ namespace RocketSmoke
 			double alt = body.GetAltitude(at);
 			float t = (float)FlightGlobals.getExternalTemperature(alt, body);
 			float pressure = (float)FlightGlobals.getStaticPressure(alt, body);
-			float step;
+			float weight;
 			switch (fuel) {
-				case Fuel.SolidBooster: step = 0.35f; break;
-				case Fuel.LiquidFuel: step = 0.5f; break;
-				case Fuel.LqdHydrogen: step = 1f; break;
-				case Fuel.Methane: step = 0.67f; break;
-				case Fuel.Xenon: step = 0.3f; break;
-				case Fuel.IntAir: step = 0.35f; break;
-				default: step = 0f; break;
+				case Fuel.SolidBooster: weight = 0.35f; break;
+				case Fuel.LiquidFuel: weight = 0.5f; break;
+				case Fuel.LqdHydrogen: weight = 1f; break;
+				case Fuel.Methane: weight = 0.67f; break;
+				case Fuel.Xenon: weight = 0.3f; break;
+				case Fuel.IntAir: weight = 0.35f; break;
+				default: weight = 0f; break;
 			}
 			// cold: 0 at 248, full at 228. high: 0 at pressure 2, full at 0.3. The stronger
 			// counts.
 			float cold = Mathf.Clamp01((248f - t) / 20f);
 			float high = Mathf.InverseLerp(2f, 0.3f, pressure);
-			return step * Mathf.Max(cold, high);
+			return weight * Mathf.Max(cold, high);
 		}
 
 		/// <summary>The level of cloud at a point (0: none), asked of the feed with the world's time; -1 where the feed cannot say.</summary>
@@ -268,7 +268,7 @@ namespace RocketSmoke
 			// Find runs at most once a real second.
 			if (Time.realtimeSinceStartup > lookAt) { Find(); lookAt = Time.realtimeSinceStartup + 1f; }
 			float much = (float)Smoke.Much, hangs = (float)Smoke.Hangs;
-			int i = 0, trailed = 0;
+			int smoked = 0, trailed = 0;
 			deluged = 0;
 			// Looked for again when the active ship changes, and, while none is found, every 3 s
 			// in the scene's first 30 s.
@@ -325,20 +325,20 @@ namespace RocketSmoke
 				float water = Smoke.Water(e.Fuel) * muchNow;
 				amount *= muchNow;
 				// Where the air is cold or thin, the exhaust's water freezes to a white, lasting cloud.
-				float very = Frozen(v, rim, e.Fuel);
-				if (very > 0f) {
-					// The amount moves toward the water, raised by the cold, as far as very:
-					// liquid fuel at very 1 goes from 0.05 to 0.24 × 3.5 = 0.84.
-					amount += (water * (1f + 2.5f * very) - amount) * very;
-					shade = Mathf.Lerp(shade, 0.96f, very);
-					warm *= 1f - very;
-					lastsRaw *= 1f + very;
+				float frozen = Frozen(v, rim, e.Fuel);
+				if (frozen > 0f) {
+					// The amount moves toward the water, raised by the cold, as far as frozen:
+					// liquid fuel at frozen 1 goes from 0.05 to 0.24 × 3.5 = 0.84.
+					amount += (water * (1f + 2.5f * frozen) - amount) * frozen;
+					shade = Mathf.Lerp(shade, 0.96f, frozen);
+					warm *= 1f - frozen;
+					lastsRaw *= 1f + frozen;
 				}
 				// Where the air is nearly saturated, the exhaust's water makes it a white cloud.
-				float cloud = Wetted(rim, e.Fuel) * (1f - very) * Smoke.Times(Smoke.DampMuch);
+				float cloud = Wetted(rim, e.Fuel) * (1f - frozen) * Smoke.Times(Smoke.DampMuch);
 				float wetness = Mathf.Min(cloud, 1f);
 				if (cloud > 0.01f) {
-					amount += (water * (1f + 1.6f * cloud) * (1f + 2.5f * very) - amount) * wetness;
+					amount += (water * (1f + 1.6f * cloud) * (1f + 2.5f * frozen) - amount) * wetness;
 					shade = Mathf.Lerp(shade, 0.93f, wetness);
 					warm *= 1f - 0.6f * wetness;
 					lastsRaw *= 1f + 1.2f * wetness;
@@ -361,7 +361,7 @@ namespace RocketSmoke
 				// The flame is 0.3 of its length at no thrust, 0.65 at a quarter, and full at
 				// full.
 				if (Feed.Burning((int)e.Part.flightID * 31 + e.Module.GetInstanceID() % 31, rim, along, v.srf_velocity, Mathf.Sqrt(area), Engines.Flame(e.Fuel, span) * (0.3f + 0.7f * Mathf.Sqrt(running)), running, amount * much, shade, warm, lastsRaw * hangs, tint, v.transform)) {
-					i++;
+					smoked++;
 					e.Seen = now;
 					// While the feed takes the smoke, the Hide setting is followed as it stands
 					// now.
@@ -369,9 +369,9 @@ namespace RocketSmoke
 					else if (!(bool)Smoke.Hide && e.Hid) Show(e, "hiding off");
 				} else if (e.Hid && now - e.Seen > 0.5f) Show(e, "not taken");
 			}
-			smoking = i;
+			smoking = smoked;
 			Report =
-				(i > 0 ? i.ToString() + (i == 1 ? " engine is" : " engines are") + " leaving smoke." : (engines.Count > 0 ? "No engine is running where there is air to hold smoke." : "No rocket engine here.")) +
+				(smoked > 0 ? smoked.ToString() + (smoked == 1 ? " engine is" : " engines are") + " leaving smoke." : (engines.Count > 0 ? "No engine is running where there is air to hold smoke." : "No rocket engine here.")) +
 				(deluged > 0 ? " The pad's water is boiling away under " + (deluged == 1 ? "it." : deluged.ToString() + " of them.") : "") +
 				(trailed > 0 ? " " + trailed.ToString() + (trailed == 1 ? " jet is" : " jets are") + " leaving a trail." : "");
 		}
