@@ -104,7 +104,7 @@ namespace Example
 		private static float Number(string text) { return float.Parse(text, CultureInfo.InvariantCulture); }
 
 		/// <summary>Hands Volumetric Explosions the weather's level of cloud, or none where there is no weather mod (below 0).</summary>
-		[MethodImpl(MethodImplOptions.NoInlining)] private static void Weather(float level) { Sources.Damp = level < 0f ? null : (Func<Vector3d, double, float>)((at, ut) => level); }
+		[MethodImpl(MethodImplOptions.NoInlining)] private static void Weather(float level) { Sources.Damp = level < 0f ? null : (at, ut) => level; }
 
 		/// <summary>A new game object under a parent, at a point in the world.</summary>
 		private static GameObject Child(string name, Transform parent, Vector3 at)
